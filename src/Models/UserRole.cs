@@ -1,0 +1,8 @@
+namespace АвтотранспортноеПредприятие.Models
+{
+    public enum UserRole
+    {
+        Admin = 0,
+        Customer = 1
+    }
+}
