@@ -9,7 +9,7 @@ namespace АвтотранспортноеПредприятие.Database
 {
     public class DatabaseManager
     {
-        private string connectionString = "Host=db.example;Port=5432;Database=dbwork;Username=<db-user>;Password=<db-password>";
+        private string connectionString = System.Configuration.ConfigurationManager.ConnectionStrings["dbwork"].ConnectionString;
 
         public NpgsqlConnection GetConnection()
         {
