@@ -45,7 +45,7 @@ namespace АвтотранспортноеПредприятие.Tests
         public void DriverListHasGarageAndVehicle()
         {
             var drivers = db.GetAllDriversInfo();
-            Assert.Contains(drivers, d => d.full_name == "Иванов Сергей Николаевич" && d.garage_number == 1
+            Assert.Contains(drivers, d => d.full_name == "Иванов Сергей Николаевич" && d.garage_number == 10
                 && d.garage_address == "Москва, Профсоюзная, 40" && d.license_plate == "А123ВС77"
                 && d.model_name == "Газель Next" && d.manufacturer == "ГАЗ");
             Assert.All(drivers, d => Assert.NotNull(d.license_plate));
@@ -54,8 +54,8 @@ namespace АвтотранспортноеПредприятие.Tests
         [Fact]
         public void DriversByGarageNumberGivesOnlyThatGarage()
         {
-            var expected = db.GetAllDriversInfo().Where(d => d.garage_number == 2).Select(d => d.full_name);
-            var found = db.GetDriversByGarageNumber(2);
+            var expected = db.GetAllDriversInfo().Where(d => d.garage_number == 20).Select(d => d.full_name);
+            var found = db.GetDriversByGarageNumber(20);
             Assert.NotEmpty(found);
             Assert.Equal(expected.OrderBy(n => n), found.Select(d => d.full_name).OrderBy(n => n));
             Assert.Empty(db.GetDriversByGarageNumber(999));
@@ -164,7 +164,7 @@ namespace АвтотранспортноеПредприятие.Tests
             Assert.Contains(db.GetAllVehicles(), v => v.license_plate == "В456ЕК77" && v.manufacturer == "КАМАЗ");
             Assert.Contains(db.GetAllAddresses(), a => a.FullAddress == "Москва, Ленина, 5 корп.2");
             Assert.Contains(db.GetAllCarModels(), m => m.model_name == "5490" && m.body_type == "тягач");
-            Assert.Contains(db.GetAllGarages(), g => g.garage_number == 2);
+            Assert.Contains(db.GetAllGarages(), g => g.garage_number == 20);
         }
 
         [Fact]

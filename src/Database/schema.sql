@@ -117,8 +117,8 @@ INSERT INTO employee (last_name, first_name, middle_name, emp_position, phone, b
 ('Волков', 'Андрей', 'Сергеевич', 'Водитель', '79001110005', '1988-05-17', '2019-11-20', '4514 567890');
 
 INSERT INTO garage (garage_number, address_id, manager_id) VALUES
-(1, 3, 1),
-(2, 4, 2);
+(10, 3, 1),
+(20, 4, 2);
 
 INSERT INTO carmodel (model_name, manufacturer, body_type, car_class) VALUES
 ('Газель Next', 'ГАЗ', 'фургон', 'N1'),
