@@ -35,4 +35,8 @@ if [ -z "$(pg -c "SELECT 1 FROM pg_database WHERE datname = '$database'")" ]; th
         exit 1
     fi
 fi
+# Пароли хранятся хешами bcrypt; в базе, созданной раньше, открытые пароли заменяются хешами.
+pg -d "$database" -c "CREATE EXTENSION IF NOT EXISTS pgcrypto" \
+    -c "ALTER TABLE customer ALTER COLUMN password TYPE varchar(60)" \
+    -c "UPDATE customer SET password = crypt(password, gen_salt('bf')) WHERE password NOT LIKE '\$2a\$%'"
 echo "База $database готова."

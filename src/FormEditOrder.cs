@@ -96,8 +96,8 @@ namespace АвтотранспортноеПредприятие
             var orders = db.GetAllOrders();
             currentOrder = orders.Find(o => o.order_id == orderId);
 
-            // If no order has this id, currentOrder stays null and the status box stays empty, so
-            // the save check below stops with a message.
+            // If no order has this id, currentOrder stays null and the status box is disabled and
+            // stays empty, so the save check below stops with a message.
             if (currentOrder != null)
             {
                 lblOrderInfo.Text = $"Заказчик: {currentOrder.customer_name}\n" +
@@ -107,6 +107,10 @@ namespace АвтотранспортноеПредприятие
                 // A status not present in the list leaves no item selected, and the user must pick
                 // one before saving.
                 cmbStatus.SelectedItem = currentOrder.status;
+            }
+            else
+            {
+                cmbStatus.Enabled = false;
             }
         }
 

@@ -198,6 +198,7 @@ namespace АвтотранспортноеПредприятие
             {
                 // Администратор
                 searchBox.Visible = true;
+                driversMenu.Visible = true;
                 employeesMenu.Visible = true;
                 ordersMenu.Visible = true;
                 createOrderMenu.Visible = true;
@@ -210,6 +211,7 @@ namespace АвтотранспортноеПредприятие
             {
                 // Заказчик
                 searchBox.Visible = false;
+                driversMenu.Visible = false;
                 employeesMenu.Visible = false;
                 ordersMenu.Visible = false;
                 createOrderMenu.Visible = true;
@@ -323,13 +325,15 @@ namespace АвтотранспортноеПредприятие
         private void OpenCreateOrderForm()
         {
             // The form receives the phone, not the customer id, to identify who places the order.
-            var form = new FormCreateOrder(currentUser.phone);
-            if (form.ShowDialog() == DialogResult.OK)
+            using (var form = new FormCreateOrder(currentUser.phone))
             {
-                if (currentUser.role == "admin")
-                    LoadAllOrders();
-                else
-                    LoadMyOrders();
+                if (form.ShowDialog() == DialogResult.OK)
+                {
+                    if (currentUser.role == "admin")
+                        LoadAllOrders();
+                    else
+                        LoadMyOrders();
+                }
             }
         }
 
@@ -350,10 +354,12 @@ namespace АвтотранспортноеПредприятие
                 {
                     // Only the id is passed, so the edit form works from its own copy of the order
                     // rather than the grid row.
-                    var form = new FormEditOrder(order.order_id);
-                    if (form.ShowDialog() == DialogResult.OK)
+                    using (var form = new FormEditOrder(order.order_id))
                     {
-                        LoadAllOrders();
+                        if (form.ShowDialog() == DialogResult.OK)
+                        {
+                            LoadAllOrders();
+                        }
                     }
                 }
             }
@@ -377,10 +383,17 @@ namespace АвтотранспортноеПредприятие
                         MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                     if (result == DialogResult.Yes)
                     {
-                        // The row is removed right after confirmation; this call is not inside a
-                        // try block, so a database error here is not caught.
-                        db.DeleteOrder(order.order_id);
-                        LoadAllOrders();
+                        // The row is removed right after confirmation; a database error is shown
+                        // as a message.
+                        try
+                        {
+                            db.DeleteOrder(order.order_id);
+                            LoadAllOrders();
+                        }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show($"Ошибка удаления: {ex.Message}");
+                        }
                     }
                 }
             }

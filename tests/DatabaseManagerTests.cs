@@ -38,7 +38,20 @@ namespace АвтотранспортноеПредприятие.Tests
             Assert.NotNull(admin);
             Assert.Equal("admin", admin.role);
             Assert.Equal(AdminPhone, admin.phone);
+            Assert.NotEqual("admin", admin.password);
             Assert.Null(db.Authenticate(AdminPhone, "wrong"));
+        }
+
+        // Needs a display (README runs the tests under xvfb-run).
+        [Fact]
+        public void CustomerMainWindowHidesDriversMenu()
+        {
+            using (var form = new FormMain(db.Authenticate(CustomerPhone, "client")))
+            {
+                var items = form.MainMenuStrip.Items.Cast<System.Windows.Forms.ToolStripItem>();
+                Assert.False(items.Single(i => i.Text == "Водители").Available);
+                Assert.True(items.Single(i => i.Text == "Мои заказы").Available);
+            }
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace АвтотранспортноеПредприятие.Database
         {
             using (var connection = GetConnection())
             {
-                string sql = "SELECT customer_id, last_name, first_name, middle_name, phone, password, role FROM customer WHERE phone = @phone AND password = @password";
+                string sql = "SELECT customer_id, last_name, first_name, middle_name, phone, password, role FROM customer WHERE phone = @phone AND password = crypt(@password, password)";
                 var result = connection.QueryFirstOrDefault<Customer>(sql, new { phone, password });
                 return result;
             }

@@ -1,12 +1,15 @@
 -- Схема базы dbwork и начальные данные для всех запросов DatabaseManager.
 
+-- Пароли хранятся хешами bcrypt: crypt() и gen_salt() из pgcrypto.
+CREATE EXTENSION IF NOT EXISTS pgcrypto;
+
 CREATE TABLE customer (
     customer_id serial PRIMARY KEY,
     last_name   varchar(50) NOT NULL,
     first_name  varchar(50) NOT NULL,
     middle_name varchar(50),
     phone       varchar(20) NOT NULL UNIQUE,
-    password    varchar(50) NOT NULL,
+    password    varchar(60) NOT NULL,
     role        varchar(20) NOT NULL DEFAULT 'customer'
 );
 
@@ -100,8 +103,8 @@ LANGUAGE sql STABLE AS $$
 $$;
 
 INSERT INTO customer (last_name, first_name, middle_name, phone, password, role) VALUES
-('Администратор', 'Системы', NULL, '79000000001', 'admin', 'admin'),
-('Петров', 'Пётр', 'Петрович', '79000000002', 'client', 'customer');
+('Администратор', 'Системы', NULL, '79000000001', crypt('admin', gen_salt('bf')), 'admin'),
+('Петров', 'Пётр', 'Петрович', '79000000002', crypt('client', gen_salt('bf')), 'customer');
 
 INSERT INTO address (city, street, house_number, building) VALUES
 ('Москва', 'Ленина', '5', '2'),
