@@ -21,7 +21,7 @@ namespace АвтотранспортноеПредприятие
         private Button btnCancel;
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public АвтотранспортноеПредприятие.Models.АвтотранспортноеПредприятие.Models.Customer CurrentUser { get; set; }
+        public Customer CurrentUser { get; set; }
 
         private IContainer components = null;
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using АвтотранспортноеПредприятие.Database;
-using АвтотранспортноеПредприятие.Models.АвтотранспортноеПредприятие.Models;
 using АвтотранспортноеПредприятие.Models;
 
 namespace АвтотранспортноеПредприятие

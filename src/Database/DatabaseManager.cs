@@ -1,7 +1,6 @@
 using Npgsql;
 using Dapper;
 using АвтотранспортноеПредприятие.Models;
-using АвтотранспортноеПредприятие.Models.АвтотранспортноеПредприятие.Models;
 using System.Collections.Generic;
 using System.Linq;
 
