@@ -93,7 +93,7 @@ namespace АвтотранспортноеПредприятие
             myOrdersMenu.Click += (s, e) => LoadMyOrders();
             // Closing this form alone would end the message loop started in Program; Exit also
             // closes any other open forms.
-            logoutMenu.Click += (s, e) => { this.Close(); System.Windows.Forms.Application.Exit(); };
+            logoutMenu.Click += (s, e) => { this.Close(); Application.Exit(); };
 
             // 2. Панель поиска (для админа)
             searchBox = new GroupBox();

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using АвтотранспортноеПредприятие;
 
 namespace АвтотранспортноеПредприятие
 {
@@ -9,8 +8,8 @@ namespace АвтотранспортноеПредприятие
         [STAThread]
         static void Main()
         {
-            System.Windows.Forms.Application.EnableVisualStyles();
-            System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
             
             // The login form is disposed only after the main form closes, but CurrentUser is read
             // before that, while the form still exists.
@@ -21,13 +20,13 @@ namespace АвтотранспортноеПредприятие
                 if (loginForm.ShowDialog() == DialogResult.OK)
                 {
                     // Передаем пользователя в главную форму
-                    System.Windows.Forms.Application.Run(new FormMain(loginForm.CurrentUser));
+                    Application.Run(new FormMain(loginForm.CurrentUser));
                 }
                 else
                 {
                     // No message loop is running at this point, so Main returns and the process
                     // ends either way.
-                    System.Windows.Forms.Application.Exit();
+                    Application.Exit();
                 }
             }
         }
