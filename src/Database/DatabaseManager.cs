@@ -20,8 +20,7 @@ namespace АвтотранспортноеПредприятие.Database
             using (var connection = GetConnection())
             {
                 string sql = "SELECT customer_id, last_name, first_name, middle_name, phone, password, role FROM customer WHERE phone = @phone AND password = crypt(@password, password)";
-                var result = connection.QueryFirstOrDefault<Customer>(sql, new { phone, password });
-                return result;
+                return connection.QueryFirstOrDefault<Customer>(sql, new { phone, password });
             }
         }
 
@@ -60,8 +59,7 @@ namespace АвтотранспортноеПредприятие.Database
             {
                 string sql = @"SELECT full_name, emp_position, driver_license, license_category 
                               FROM getDriversByGarage(@garagenum)";
-                var result = connection.Query<DriverInfo>(sql, new { garagenum = garageNumber }).ToList();
-                return result;
+                return connection.Query<DriverInfo>(sql, new { garagenum = garageNumber }).ToList();
             }
         }
 
