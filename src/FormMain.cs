@@ -70,7 +70,7 @@ namespace АвтотранспортноеПредприятие
             this.Size = new System.Drawing.Size(1100, 650);
             this.StartPosition = FormStartPosition.CenterScreen;
 
-            // 1. Меню
+            // Меню
             mainMenu = new MenuStrip();
             driversMenu = new ToolStripMenuItem("Водители");
             ordersMenu = new ToolStripMenuItem("Все заказы");
@@ -95,7 +95,7 @@ namespace АвтотранспортноеПредприятие
             // closes any other open forms.
             logoutMenu.Click += (s, e) => { this.Close(); Application.Exit(); };
 
-            // 2. Панель поиска (для админа)
+            // Панель поиска (для админа)
             searchBox = new GroupBox();
             searchBox.Text = "Поиск водителей по гаражу";
             searchBox.Size = new System.Drawing.Size(450, 80);
@@ -122,7 +122,7 @@ namespace АвтотранспортноеПредприятие
             searchBox.Controls.Add(cmbGarage);
             searchBox.Controls.Add(btnSearch);
 
-            // 3. Таблица
+            // Таблица
             dgvData = new DataGridView();
             dgvData.Location = new System.Drawing.Point(12, 130);
             dgvData.Size = new System.Drawing.Size(1060, 420);
@@ -131,7 +131,7 @@ namespace АвтотранспортноеПредприятие
             dgvData.AllowUserToAddRows = false;
             dgvData.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
 
-            // 4. Панель кнопок
+            // Панель кнопок
             buttonPanel = new Panel();
             buttonPanel.Location = new System.Drawing.Point(12, 560);
             buttonPanel.Size = new System.Drawing.Size(1060, 45);
@@ -169,7 +169,7 @@ namespace АвтотранспортноеПредприятие
             buttonPanel.Controls.Add(btnDelete);
             buttonPanel.Controls.Add(btnRefresh);
 
-            // 5. Статус бар
+            // Статус бар
             statusStrip = new StatusStrip();
             lblStatus = new ToolStripStatusLabel("Готово");
             // Any role other than exactly "admin" is shown as a customer, matching the same check
